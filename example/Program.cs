@@ -80,7 +80,10 @@ public static class Program
     {
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         int[] numbers = words.Skip(1).Select(int.Parse).ToArray();
-        Input.mousePosition = numbers.Length > 1 ? new Vector3(numbers[0], numbers[1]) : Input.mousePosition;
+        if (numbers.Length > 1)
+        {
+            Input.mousePosition = new Vector3(numbers[0], numbers[1]);
+        }
         switch (words[0])
         {
             case "wait":
