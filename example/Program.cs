@@ -21,7 +21,7 @@ public static class Program
             }
             catch (Exception)
             {
-                Console.WriteLine("commands: wait N, click X Y, press X Y, release X Y, touch X Y ..., esc");
+                Console.WriteLine("commands: wait N, click X Y, press X Y, release X Y, touch X Y ..., hold X Y ..., esc");
             }
         }
     }
@@ -107,8 +107,9 @@ public static class Program
                 Input.released.Add(KeyCode.Escape);
                 break;
             case "touch":
+            case "hold":
                 Input.touchSupported = true;
-                Input.touches = numbers.Chunk(2).Select(pair => new Touch { position = new Vector3(pair[0], pair[1]) }).ToArray();
+                Input.touches = numbers.Chunk(2).Select(pair => new Touch { position = new Vector3(pair[0], pair[1]), phase = words[0] == "hold" ? TouchPhase.Stationary : TouchPhase.Began }).ToArray();
                 break;
             default:
                 throw new FormatException();
@@ -118,14 +119,13 @@ public static class Program
     }
 
     /// <summary>
-    /// The view, its texts, the Play button's scale, the curtain's alpha, and each bubble's pixel
-    /// position and scale.
+    /// The view, its texts, the Play button's scale, the curtain's alpha and the bubbles' pixels.
     /// </summary>
     public static string Shown()
     {
         var texts = Engine.scene.Select(obj => obj.GetComponent<Text>()?.text).Where(text => text != null);
         var play = GameObject.Find("Play");
-        var bubbles = Engine.scene.Where(obj => obj.tag == "Bubble").Select(obj => Pixel(obj.transform.position) + " scale " + obj.transform.localScale.x.ToString("0.00"));
+        var bubbles = Engine.scene.Where(obj => obj.tag == "Bubble").Select(obj => Pixel(obj.transform.position));
         return "view " + GameObject.FindGameObjectWithTag("View")?.name + " | " + string.Join(" | ", texts)
             + (play == null ? "" : " | play " + play.transform.localScale.x)
             + " | curtain " + Camera.main.GetComponent<Manager>().curtain.GetComponent<Renderer>().material.color.a.ToString("0.00")

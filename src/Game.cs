@@ -26,8 +26,8 @@ public class Game : MonoBehaviour
     {
         if (manager.IsRunning)
         {
-            // Touch devices pop every touch that hits a bubble in a frame; otherwise only a mouse
-            // press pops one.
+            // Touch devices pop every touch that begins on a bubble in a frame; otherwise only a
+            // mouse press pops one.
             if (Input.touchSupported)
             {
                 var touches = Input.touches;
@@ -35,9 +35,10 @@ public class Game : MonoBehaviour
                 {
                     Vector3 touchPos = Camera.main.ScreenToWorldPoint(touch.position);
                     var hit = Physics2D.Raycast(touchPos, Vector2.zero);
-                    if (hit.collider != null && hit.transform.tag == "Bubble")
+                    if (touch.phase == TouchPhase.Began && hit.collider != null && hit.transform.tag == "Bubble")
                     {
                         Destroy(hit.transform.gameObject);
+                        hit.collider.enabled = false;
                         manager.audioSource.PlayOneShot(manager.pop);
                         manager.CurScore += 1;
                     }

@@ -39,7 +39,7 @@ public class Menu : MonoBehaviour
                 // changes.
                 Destroy(hit.transform.gameObject);
             }
-            else
+            else if (GameObject.Find("Play") != null)
             {
                 // Releasing anywhere else restores the pressed button's scale.
                 GameObject.Find("Play").transform.localScale = new Vector3(1, 1, 1);

@@ -34,9 +34,6 @@ public class GameTests
         Array.ForEach(commands, Program.Command);
     }
 
-    /// <summary>
-    /// Steps frames until the view is in the scene, for at most the length of a fade out.
-    /// </summary>
     private static void Open(string view)
     {
         for (int i = 0; i < 40 && View != view + "(Clone)"; i++)
@@ -46,9 +43,6 @@ public class GameTests
         Assert.Equal(view + "(Clone)", View);
     }
 
-    /// <summary>
-    /// From a launch to the menu after its fade.
-    /// </summary>
     private static void Menu()
     {
         Run("wait 20", "click 10 10");
@@ -180,7 +174,9 @@ public class GameTests
         Launch();
         Round();
         Run("wait 60");
-        Run("touch " + At(Bubbles[0]) + " " + At(Bubbles[1]));
+        Run("hold " + At(Bubbles[0]));
+        Assert.Equal(0, manager.CurScore);
+        Run("touch " + At(Bubbles[0]) + " " + At(Bubbles[0]) + " " + At(Bubbles[1]));
         Assert.Equal(2, manager.CurScore);
         Assert.Empty(Bubbles);
     }

@@ -220,6 +220,7 @@ public static class Screen
 public class Collider2D : Component
 {
     public float radius = 0.5f;
+    public bool enabled = true;
 
     internal bool Holds(Vector2 point)
     {
@@ -241,7 +242,7 @@ public static class Physics2D
     /// </summary>
     public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => new RaycastHit2D
     {
-        collider = Engine.scene.Select(obj => obj.GetComponent<Collider2D>()).FirstOrDefault(collider => collider?.Holds(origin) == true)
+        collider = Engine.scene.Select(obj => obj.GetComponent<Collider2D>()).FirstOrDefault(collider => collider?.enabled == true && collider.Holds(origin))
     };
 }
 
@@ -251,9 +252,16 @@ public enum KeyCode
     Escape
 }
 
+public enum TouchPhase
+{
+    Began,
+    Stationary
+}
+
 public struct Touch
 {
     public Vector2 position;
+    public TouchPhase phase;
 }
 
 public static class Input
