@@ -30,8 +30,7 @@ public class Game : MonoBehaviour
             // mouse press pops one.
             if (Input.touchSupported)
             {
-                var touches = Input.touches;
-                foreach (var touch in touches)
+                foreach (var touch in Input.touches)
                 {
                     Vector3 touchPos = Camera.main.ScreenToWorldPoint(touch.position);
                     var hit = Physics2D.Raycast(touchPos, Vector2.zero);
